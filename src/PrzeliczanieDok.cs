@@ -1,0 +1,8 @@
+namespace SelroTro.Ogolne
+{
+    public enum PrzeliczanieDok
+    {
+        NETTO,
+        VAT
+    }
+}
