@@ -336,10 +336,10 @@ namespace SelroTro.Obliczenia
                                 this.WartoscBruttoSumaPLN += pozycja.WartoscBruttoSkontoPLN;
                                 this.WartoscNettoPrzedKorektaSumaPLN += pozycja.WartoscNettoPrzedKorektaSkontoPLN;
                                 this.WartoscVatPrzedKorektaSumaPLN += pozycja.WartoscVatPrzedKorektaSkontoPLN;
-                                this.WartoscBruttoPrzedKorektaSumaPLN = pozycja.WartoscBruttoPrzedKorektaSkontoPLN;
-                                this.WartoscNettoPoKorekcieSumaPLN = pozycja.WartoscNettoSkontoPLN;
-                                this.WartoscVatPoKorekcieSumaPLN = pozycja.WartoscVatSkontoPLN;
-                                this.WartoscBruttoPoKorekcieSumaPLN = pozycja.WartoscBruttoSkontoPLN;
+                                this.WartoscBruttoPrzedKorektaSumaPLN += pozycja.WartoscBruttoPrzedKorektaSkontoPLN;
+                                this.WartoscNettoPoKorekcieSumaPLN += pozycja.WartoscNettoSkontoPLN;
+                                this.WartoscVatPoKorekcieSumaPLN += pozycja.WartoscVatSkontoPLN;
+                                this.WartoscBruttoPoKorekcieSumaPLN += pozycja.WartoscBruttoSkontoPLN;
                             }
                         }
                     }
@@ -446,9 +446,14 @@ namespace SelroTro.Obliczenia
                     // Here the local gross is the sum of the local net and VAT, unlike gross mode,
                     // so local per-rate figures always balance.
                     WartoscDlaStawki_BruttoPLN[vat] = WartoscDlaStawki_NettoPLN[vat] + WartoscDlaStawki_VatPLN[vat];
-                    WartoscNettoSumaPLN += WartoscDlaStawki_NettoPLN[vat];
-                    WartoscVatSumaPLN += WartoscDlaStawki_VatPLN[vat];
-                    WartoscBruttoSumaPLN += WartoscDlaStawki_BruttoPLN[vat];
+                    // With nowySposobPrzeliczaniaDostawy the lines' local values were already
+                    // summed above, outside a correction.
+                    if (korekta || !_nowySposobPrzeliczaniaDostawy)
+                    {
+                        WartoscNettoSumaPLN += WartoscDlaStawki_NettoPLN[vat];
+                        WartoscVatSumaPLN += WartoscDlaStawki_VatPLN[vat];
+                        WartoscBruttoSumaPLN += WartoscDlaStawki_BruttoPLN[vat];
+                    }
                 }
                 // Gross total is set only after the loop, from the summed net and VAT.
                 WartoscBruttoSuma = WartoscNettoSuma + WartoscVatSuma;
