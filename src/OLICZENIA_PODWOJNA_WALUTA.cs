@@ -281,19 +281,11 @@ namespace SelroTro.Obliczenia
                     // lines are not filtered out in this branch.
                     if (korekta)
                     {
-                        decimal temp = wartosc_dla_stawki[pozycja.ProcentVat];
-                        temp = temp + pozycja.WartoscBruttoSkonto - pozycja.WartoscBruttoPrzedKorektaSkonto;
-                        wartosc_dla_stawki[pozycja.ProcentVat] = temp;
-                        temp = wartosc_dla_stawki_przed[pozycja.ProcentVat];
-                        temp = temp + pozycja.WartoscBruttoPrzedKorektaSkonto;
-                        wartosc_dla_stawki_przed[pozycja.ProcentVat] = temp;
-                        decimal temp_po = wartosc_dla_stawki_po[pozycja.ProcentVat];
-                        temp_po += pozycja.WartoscBruttoSkonto;
-                        wartosc_dla_stawki_po[pozycja.ProcentVat] = temp_po;
+                        wartosc_dla_stawki[pozycja.ProcentVat] = wartosc_dla_stawki[pozycja.ProcentVat] + pozycja.WartoscBruttoSkonto - pozycja.WartoscBruttoPrzedKorektaSkonto;
+                        wartosc_dla_stawki_przed[pozycja.ProcentVat] += pozycja.WartoscBruttoPrzedKorektaSkonto;
+                        wartosc_dla_stawki_po[pozycja.ProcentVat] += pozycja.WartoscBruttoSkonto;
 
-                        temp = WartoscDlaStawki_PrzedBrutto[pozycja.ProcentVat];
-                        temp = temp + pozycja.WartoscBruttoPrzedKorektaSkonto;
-                        WartoscDlaStawki_PrzedBrutto[pozycja.ProcentVat] = temp;
+                        WartoscDlaStawki_PrzedBrutto[pozycja.ProcentVat] += pozycja.WartoscBruttoPrzedKorektaSkonto;
                     }
                     else
                     {
@@ -301,9 +293,7 @@ namespace SelroTro.Obliczenia
                         // after sums stay at 0.
                         if (!pozycja.Skasowana)
                         {
-                            decimal temp = wartosc_dla_stawki[pozycja.ProcentVat];
-                            temp = temp + pozycja.WartoscBruttoSkonto;
-                            wartosc_dla_stawki[pozycja.ProcentVat] = temp;
+                            wartosc_dla_stawki[pozycja.ProcentVat] += pozycja.WartoscBruttoSkonto;
                         }
                     }
                 }
@@ -311,23 +301,15 @@ namespace SelroTro.Obliczenia
                 {
                     if (korekta)
                     {
-                        decimal temp = wartosc_dla_stawki[pozycja.ProcentVat];
-                        temp = temp + pozycja.WartoscNettoSkonto - pozycja.WartoscNettoPrzedKorektaSkonto;
-                        wartosc_dla_stawki[pozycja.ProcentVat] = temp;
-                        temp = wartosc_dla_stawki_przed[pozycja.ProcentVat];
-                        temp = temp + pozycja.WartoscNettoPrzedKorektaSkonto;
-                        wartosc_dla_stawki_przed[pozycja.ProcentVat] = temp;
-                        decimal temp_po = wartosc_dla_stawki_po[pozycja.ProcentVat];
-                        temp_po += pozycja.WartoscNettoSkonto;
-                        wartosc_dla_stawki_po[pozycja.ProcentVat] = temp_po;
+                        wartosc_dla_stawki[pozycja.ProcentVat] = wartosc_dla_stawki[pozycja.ProcentVat] + pozycja.WartoscNettoSkonto - pozycja.WartoscNettoPrzedKorektaSkonto;
+                        wartosc_dla_stawki_przed[pozycja.ProcentVat] += pozycja.WartoscNettoPrzedKorektaSkonto;
+                        wartosc_dla_stawki_po[pozycja.ProcentVat] += pozycja.WartoscNettoSkonto;
                     }
                     else
                     {
                         if (!pozycja.Skasowana)
                         {
-                            decimal temp = wartosc_dla_stawki[pozycja.ProcentVat];
-                            temp = temp + pozycja.WartoscNettoSkonto;
-                            wartosc_dla_stawki[pozycja.ProcentVat] = temp;
+                            wartosc_dla_stawki[pozycja.ProcentVat] += pozycja.WartoscNettoSkonto;
 
                             if (_nowySposobPrzeliczaniaDostawy)
                             {
