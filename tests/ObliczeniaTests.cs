@@ -23,7 +23,7 @@ namespace SelroTro.Obliczenia.Tests
         }
 
         [Fact]
-        public void J1_PozycjaWTrybieNetto()
+        public void PozycjaWTrybieNetto()
         {
             var p = new CLPozycjaObl(10.00m, 3m, 23m, "23", 10.00m, 2m, 0m, false, false);
             p.WykonajObliczenia(4.00m, PrzeliczanieDok.NETTO);
@@ -36,7 +36,7 @@ namespace SelroTro.Obliczenia.Tests
         }
 
         [Fact]
-        public void J2_PozycjaWTrybieBrutto_ZaokraglaPolowkeOdZera()
+        public void PozycjaWTrybieBrutto_ZaokraglaPolowkeOdZera()
         {
             var p = Pozycja(1.01m, 3m, 23m);
             p.WykonajObliczenia(4.125m, PrzeliczanieDok.VAT);
@@ -48,7 +48,7 @@ namespace SelroTro.Obliczenia.Tests
         }
 
         [Fact]
-        public void J3_DokumentWTrybieNetto_VatRazNaStawke_SkasowanePominiete()
+        public void DokumentWTrybieNetto_VatRazNaStawke_SkasowanePominiete()
         {
             var d = Dokument(4.00m, false, PrzeliczanieDok.NETTO, false,
                 Pozycja(10.10m, 1m, 23m), Pozycja(10.10m, 1m, 23m), Pozycja(5.00m, 2m, 8m),
@@ -65,7 +65,7 @@ namespace SelroTro.Obliczenia.Tests
         }
 
         [Fact]
-        public void J4_DokumentWTrybieBrutto_NettoRazNaStawke()
+        public void DokumentWTrybieBrutto_NettoRazNaStawke()
         {
             var d = Dokument(4.00m, false, PrzeliczanieDok.VAT, false,
                 Pozycja(0.33m, 1m, 23m), Pozycja(0.33m, 1m, 23m), Pozycja(5.00m, 2m, 8m));
@@ -80,7 +80,7 @@ namespace SelroTro.Obliczenia.Tests
         [Theory]
         [InlineData(PrzeliczanieDok.NETTO)]
         [InlineData(PrzeliczanieDok.VAT)]
-        public void J5_Korekta_GlowneToPoMinusPrzed(PrzeliczanieDok tryb)
+        public void Korekta_GlowneToPoMinusPrzed(PrzeliczanieDok tryb)
         {
             var d = Dokument(4.00m, true, tryb, false, new CLPozycjaObl(10.00m, 2m, 23m, "23", 10.00m, 3m, 0m, false, false));
 
@@ -91,7 +91,7 @@ namespace SelroTro.Obliczenia.Tests
         }
 
         [Fact]
-        public void J6_NowySposobPrzeliczaniaDostawy_SumujePLNZPozycjiRaz()
+        public void NowySposobPrzeliczaniaDostawy_SumujePLNZPozycjiRaz()
         {
             var d = Dokument(4.125m, false, PrzeliczanieDok.NETTO, true,
                 Pozycja(1.01m, 1m, 23m), Pozycja(1.01m, 1m, 23m), Pozycja(1.01m, 1m, 23m));
